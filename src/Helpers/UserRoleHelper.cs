@@ -34,10 +34,12 @@ public class UserRoleHelper<TKey, TIdentityKey> where TKey : IEquatable<TKey> wh
     /// </summary>
     public void AssignAdministratorRoles(TKey groupId)
     {
-        var linked = _db.AspNetRolesGroupsLink.Where(l => l.GroupId.Equals(groupId)).Select(l => l.RoleId).ToList();
-        foreach (var role in _db.Roles.ToList().Where(r => !linked.Contains(r.Id)))
+        var unlinked = _db.Roles
+            .Where(r => !_db.AspNetRolesGroupsLink.Any(l => l.GroupId.Equals(groupId) && l.RoleId.Equals(r.Id)))
+            .Select(r => r.Id).ToList();
+        foreach (var roleId in unlinked)
         {
-            _db.AspNetRolesGroupsLink.Add(new AspNetRoleGroupLink<TKey, TIdentityKey> { RoleId = role.Id, GroupId = groupId });
+            _db.AspNetRolesGroupsLink.Add(new AspNetRoleGroupLink<TKey, TIdentityKey> { RoleId = roleId, GroupId = groupId });
         }
 
         _db.SaveChanges();
